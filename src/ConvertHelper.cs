@@ -432,6 +432,7 @@ namespace EmptyDatabase
 
 			if (ecd == null) {
 				// Without an explicit encoding, text is encoded as GB2312.
+				Encoding.RegisterProvider (CodePagesEncodingProvider.Instance);
 				ecd = Encoding.GetEncoding ("GB2312");
 			}
 
@@ -479,7 +480,7 @@ namespace EmptyDatabase
 				throw new ArgumentOutOfRangeException ("index");
 			}
 
-			int i = 1 << index;
+			uint i = 1u << index;
 			return (value & i) == i;
 		}
 
