@@ -57,13 +57,12 @@ namespace EmptyDatabase
 		static AppCfg ()
 		{
 			AppPath = AppDomain.CurrentDomain.BaseDirectory;
-			_fileName = "appcfg.json";
 
 			try {
 
 				// The file name is relative, so it resolves against the process working directory,
 				// not AppPath.
-				String json = IoHelper.ReadFile (_fileName, System.Text.Encoding.UTF8);
+				String json = IoHelper.ReadFile (cfgFileName, System.Text.Encoding.UTF8);
 				Instance = JsonHelper.FromJson<AppCfg> (json);
 
 			} catch (Exception ex) {
@@ -72,8 +71,6 @@ namespace EmptyDatabase
 				Instance = new AppCfg ();
 			}
 		}
-
-		private static string _fileName;
 
 		private static string cfgFileName = "appcfg.json";
 	}
